@@ -94,7 +94,7 @@ namespace Crestron.SimplSharp.Net.Https
                 }
                 catch (Exception)
                 {
-                    response = null;
+                    // No answer came: the callback gets a failure value and no response.
                 }
                 Interlocked.Decrement(ref _requestsInFlight);
                 callback(response, response == null
