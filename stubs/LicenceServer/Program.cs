@@ -28,7 +28,7 @@ namespace LicenceServer
                 }
                 catch (Exception)
                 {
-                    key = null;
+                    // A body that is not JSON carries no key.
                 }
                 string status = string.IsNullOrEmpty(key) ? "key_required" : "invalid";
                 byte[] body = Encoding.UTF8.GetBytes("{\"ok\":false,\"status\":\"" + status + "\"}");
