@@ -60,7 +60,7 @@ namespace Crestron.SimplSharp.Net.Https
         public string ContentString { get; internal set; }
     }
 
-    public class HttpsClient
+    public class HttpsClient : IDisposable
     {
         public enum DISPATCHASYNC_ERROR
         {
@@ -68,6 +68,8 @@ namespace Crestron.SimplSharp.Net.Https
         }
 
         private int _requestsInFlight;
+        // Dispose cancels the requests still in flight, and any sent after it.
+        private readonly CancellationTokenSource _disposed = new CancellationTokenSource();
 
         public bool TimeoutEnabled { get; set; }
         /// <summary>Seconds.</summary>
@@ -128,7 +130,7 @@ namespace Crestron.SimplSharp.Net.Https
                         message.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
                     }
                 }
-                using (HttpResponseMessage answer = await client.SendAsync(message))
+                using (HttpResponseMessage answer = await client.SendAsync(message, _disposed.Token))
                 {
                     return new HttpsClientResponse
                     {
@@ -137,6 +139,11 @@ namespace Crestron.SimplSharp.Net.Https
                     };
                 }
             }
+        }
+
+        public void Dispose()
+        {
+            _disposed.Cancel();
         }
     }
 }
